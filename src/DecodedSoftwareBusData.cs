@@ -1,6 +1,5 @@
 using NationalInstruments.DataInfrastructure.Descriptors;
 using NationalInstruments.SoftFrontPanel.Model;
-using NationalInstruments.DataTypes.Serialization;
 using System.Security.Permissions;
 using System.Diagnostics.CodeAnalysis;
 using NationalInstruments.DataInfrastructure;

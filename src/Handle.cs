@@ -781,7 +781,7 @@ namespace NationalInstruments.SoftFrontPanel.Controls
                 {
                     // Once the handle is off screen, the wide margins on the sides across the
                     // line's direction shrink the panel along that axis.
-                    offScreen = lineValue < 0 ? HandleOffScreenVisibility.Top : HandleOffScreenVisibility.Bottom;
+                    offScreen = lineValue < 0 ? HandleOffScreenVisibility.OffTop : HandleOffScreenVisibility.OffBottom;
                     innerMargin = new Thickness(
                         HandleOffScreenMargin,
                         HandleOnScreenMargin,
@@ -795,7 +795,7 @@ namespace NationalInstruments.SoftFrontPanel.Controls
                 var lineValue = translateTransform.X + Offset;
                 if (Math.Abs(lineValue) > ActualWidth / 2)
                 {
-                    offScreen = lineValue < 0 ? HandleOffScreenVisibility.Left : HandleOffScreenVisibility.Right;
+                    offScreen = lineValue < 0 ? HandleOffScreenVisibility.OffLeft : HandleOffScreenVisibility.OffRight;
                     innerMargin = new Thickness(
                         HandleOnScreenMargin,
                         HandleOffScreenMargin,
@@ -1545,7 +1545,7 @@ namespace NationalInstruments.SoftFrontPanel.Controls
             {
                 get
                 {
-                    return -PercentAtEdgeOfScreen * this.divisionInformation.HorizontalDivisionsOnScreen;
+                    return -PercentAtEdgeOfScreen * this.divisionInformation.VerticalDivisionsOnScreen;
                 }
             }
 
@@ -1556,7 +1556,7 @@ namespace NationalInstruments.SoftFrontPanel.Controls
             {
                 get
                 {
-                    return PercentAtEdgeOfScreen * this.divisionInformation.HorizontalDivisionsOnScreen;
+                    return PercentAtEdgeOfScreen * this.divisionInformation.VerticalDivisionsOnScreen;
                 }
             }
 
@@ -1581,7 +1581,7 @@ namespace NationalInstruments.SoftFrontPanel.Controls
             {
                 // This is negated like the other vertical strategies, so a positive position moves
                 // the handle upward.
-                return -(position + offset) * Height * Direction / divisionInformation.HorizontalDivisionsOnScreen;
+                return -(position + offset) * Height * Direction / divisionInformation.VerticalDivisionsOnScreen;
             }
 
             /// <summary>
@@ -1593,7 +1593,7 @@ namespace NationalInstruments.SoftFrontPanel.Controls
             {
                 // (Direction * Direction) must equal 1 because there is a reverse mouse direction of -1
                 // also in the TranslationY
-                return -pixelChange.Y / Height * divisionInformation.HorizontalDivisionsOnScreen * Direction;
+                return -pixelChange.Y / Height * divisionInformation.VerticalDivisionsOnScreen * Direction;
             }
         }
 

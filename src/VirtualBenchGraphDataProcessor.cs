@@ -3,7 +3,6 @@ namespace NationalInstruments.SoftFrontPanel.Controls
     using NationalInstruments;
     using NationalInstruments.Controls;
     using NationalInstruments.Controls.Data;
-    using NationalInstruments.Controls.Data.Compression;
     using NationalInstruments.Controls.Primitives;
     using NationalInstruments.Controls.Rendering;
     using NationalInstruments.DataInfrastructure;

@@ -25,7 +25,7 @@ namespace NationalInstruments.SoftFrontPanel.Controls
         /// <summary>
         /// Defines the CustomThickness attached property.
         /// </summary>
-        public static readonly DependencyProperty CustomThicknessProperty = DependencyProperty.Register("CustomThickness", typeof(Thickness), typeof(Visuals), new PropertyMetadata(null));
+        public static readonly DependencyProperty CustomThicknessProperty = DependencyProperty.Register("CustomThickness", typeof(Thickness), typeof(Visuals), new PropertyMetadata(default(Thickness)));
 
         /// <summary>
         /// Defines the CustomBrush attached property.
