@@ -55,7 +55,7 @@ namespace NationalInstruments.Controls.Data
     public class RelativeDataCollection : ReadOnlyCollection<Buffer<double>>
     {
         /// <summary>An empty collection.</summary>
-        public static readonly RelativeDataCollection Empty = new RelativeDataCollection(new Buffer<double>[0]);
+        public static new readonly RelativeDataCollection Empty = new RelativeDataCollection(new Buffer<double>[0]);
 
         /// <summary>Initializes a collection of <paramref name="buffers"/>.</summary>
         public RelativeDataCollection(Buffer<double>[] buffers)
