@@ -795,7 +795,7 @@ namespace NationalInstruments.SoftFrontPanel.Controls
             // Only the displayed value is clamped to FullRange; the property itself is left
             // unchanged.
             value = AmplitudeOffsetControl.CoerceValueIntoRange(value, this.FullRange.Minimum, this.FullRange.Maximum);
-            content.Text = string.Format("{0:0.00} " + NationalInstruments.SoftFrontPanel.Resources.Strings.V, value);
+            content.Text = string.Format("{0:0.00} " + this.Units, value);
             if (transform)
             {
                 body.RenderTransform = new TranslateTransform(0, -this.ConvertFromVoltageToPixel(value));

@@ -315,6 +315,7 @@ namespace NationalInstruments.SoftFrontPanel.Controls
                                 ? desiredInitialPrefixForZero
                                 : supportedMetricPrefixes.First();
             unitMagnitudeValueFormatter.PreferredDecimalPlacementForZero = prefixForZero.ExponentForPrefix();
+            UpdateItemSource(digitPicker.FormattedValue);
         }
 
         IList<DigitPickerDropDownInfo> IDigitPickerDropDownStrategy.CreateDropDownSuggestions(string currentText, DigitPickerDropDownInfoFactory factory)

@@ -52,6 +52,7 @@ namespace NationalInstruments.SoftFrontPanel.Controls
             // The control is its own data context, so bindings in its template resolve against
             // Label, Value and State directly.
             DataContext = this;
+            OnStateChanged(this, default(DependencyPropertyChangedEventArgs));
         }
 
         /// <summary>

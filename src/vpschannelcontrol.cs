@@ -155,6 +155,7 @@ namespace NationalInstruments.SoftFrontPanel.Controls
             // The sign glyph comes from the current culture so it matches locally formatted
             // numbers. It is set once here, so a later culture change does not update it.
             this.negativeSign.Text = CultureInfo.CurrentCulture.NumberFormat.NegativeSign;
+            this.UpdateOperatingModeVisibility();
         }
 
         #endregion
@@ -460,7 +461,7 @@ namespace NationalInstruments.SoftFrontPanel.Controls
         /// <summary>
         /// Gets or Sets the VpsChannelControl AmperageDigitsToDisplay dependency property.
         /// </summary>
-        public int AmerageDigitsToDisplay
+        public int AmperageDigitsToDisplay
         {
             get
             {

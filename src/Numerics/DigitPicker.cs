@@ -38,6 +38,26 @@ namespace NationalInstruments.SoftFrontPanel.Controls
                 typeof(DigitPicker),
                 new PropertyMetadata(new Range<double>(0, 1), OnRangeChanged));
 
+        /// <summary>
+        /// Identifies the <see cref="Magnitude"/> dependency property.
+        /// </summary>
+        public static readonly DependencyProperty MagnitudeProperty =
+            DependencyProperty.Register(
+                "Magnitude",
+                typeof(int),
+                typeof(DigitPicker),
+                new PropertyMetadata(-3, OnDisplayChanged, CoerceMagnitude));
+
+        /// <summary>
+        /// Identifies the <see cref="DigitsToDisplay"/> dependency property.
+        /// </summary>
+        public static readonly DependencyProperty DigitsToDisplayProperty =
+            DependencyProperty.Register(
+                "DigitsToDisplay",
+                typeof(int),
+                typeof(DigitPicker),
+                new PropertyMetadata(4, OnDisplayChanged, CoerceDigitsToDisplay));
+
         private readonly TextBox textBox;
         private readonly Popup popup;
         private readonly ListBox dropDownList;
@@ -47,9 +67,7 @@ namespace NationalInstruments.SoftFrontPanel.Controls
         private IDigitPickerDropDownStrategy dropDownStrategy;
         private PropertyChangeSource changeSource = PropertyChangeSource.Code;
         private bool settingText;
-        private int magnitude = -3;
         private Range<int> magnitudeRange = new Range<int>(-15, 15);
-        private int digitsToDisplay = 4;
         private int maximumDigitsToDisplay = 6;
         private double minimumValueChange;
 
@@ -130,16 +148,8 @@ namespace NationalInstruments.SoftFrontPanel.Controls
         /// </summary>
         public int Magnitude
         {
-            get
-            {
-                return magnitude;
-            }
-
-            set
-            {
-                magnitude = Math.Min(Math.Max(value, magnitudeRange.Minimum), magnitudeRange.Maximum);
-                ForceUpdateFormattedValue();
-            }
+            get { return (int)GetValue(MagnitudeProperty); }
+            set { SetValue(MagnitudeProperty, value); }
         }
 
         /// <summary>
@@ -156,7 +166,7 @@ namespace NationalInstruments.SoftFrontPanel.Controls
             set
             {
                 magnitudeRange = value;
-                Magnitude = magnitude;
+                CoerceValue(MagnitudeProperty);
             }
         }
 
@@ -167,16 +177,8 @@ namespace NationalInstruments.SoftFrontPanel.Controls
         /// </summary>
         public int DigitsToDisplay
         {
-            get
-            {
-                return digitsToDisplay;
-            }
-
-            set
-            {
-                digitsToDisplay = Math.Max(1, Math.Min(value, maximumDigitsToDisplay));
-                ForceUpdateFormattedValue();
-            }
+            get { return (int)GetValue(DigitsToDisplayProperty); }
+            set { SetValue(DigitsToDisplayProperty, value); }
         }
 
         /// <summary>
@@ -192,7 +194,7 @@ namespace NationalInstruments.SoftFrontPanel.Controls
             set
             {
                 maximumDigitsToDisplay = Math.Max(1, value);
-                DigitsToDisplay = digitsToDisplay;
+                CoerceValue(DigitsToDisplayProperty);
             }
         }
 
@@ -292,12 +294,28 @@ namespace NationalInstruments.SoftFrontPanel.Controls
             }
         }
 
+        private static void OnDisplayChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            ((DigitPicker)d).ForceUpdateFormattedValue();
+        }
+
+        private static object CoerceMagnitude(DependencyObject d, object value)
+        {
+            var range = ((DigitPicker)d).magnitudeRange;
+            return Math.Min(Math.Max((int)value, range.Minimum), range.Maximum);
+        }
+
+        private static object CoerceDigitsToDisplay(DependencyObject d, object value)
+        {
+            return Math.Max(1, Math.Min((int)value, ((DigitPicker)d).maximumDigitsToDisplay));
+        }
+
         private static void OnRangeChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             var picker = (DigitPicker)d;
             var range = (Range<double>)e.NewValue;
             int rangeDigits = IntegerDigits(Math.Max(Math.Abs(range.Minimum), Math.Abs(range.Maximum)));
-            picker.DigitsToDisplay = Math.Max(picker.digitsToDisplay, rangeDigits);
+            picker.SetCurrentValue(DigitsToDisplayProperty, Math.Max(picker.DigitsToDisplay, rangeDigits));
             if (picker.RangeChanged != null)
             {
                 picker.RangeChanged(picker, new ValueChangedEventArgs<Range<double>>((Range<double>)e.OldValue, range, PropertyChangeSource.Code));
@@ -330,7 +348,7 @@ namespace NationalInstruments.SoftFrontPanel.Controls
 
         private string FormatInBaseUnits(double value)
         {
-            int decimals = Math.Min(Math.Max(-magnitude, 0), 15);
+            int decimals = Math.Min(Math.Max(-Magnitude, 0), 15);
             return value.ToString("F" + decimals.ToString(CultureInfo.InvariantCulture), CultureInfo.CurrentCulture);
         }
 
@@ -364,11 +382,11 @@ namespace NationalInstruments.SoftFrontPanel.Controls
                 && (TryGetDigitExponent(textBox.Text, caret - 1, out stepExponent) || TryGetDigitExponent(textBox.Text, caret, out stepExponent)))
             {
                 stepExponent += DisplayedPlacement();
-                stepExponent = Math.Min(Math.Max(stepExponent, magnitudeRange.Minimum), magnitudeRange.Maximum + digitsToDisplay - 1);
+                stepExponent = Math.Min(Math.Max(stepExponent, magnitudeRange.Minimum), magnitudeRange.Maximum + DigitsToDisplay - 1);
             }
             else
             {
-                stepExponent = magnitude;
+                stepExponent = Magnitude;
             }
 
             double step = Math.Max(Math.Pow(10, stepExponent), minimumValueChange);
