@@ -13,14 +13,10 @@ namespace NationalInstruments.DataInfrastructure.Descriptors
     [AttributeUsage(AttributeTargets.Class | AttributeTargets.Struct)]
     public sealed class DataTypeDescriptorAttribute : Attribute
     {
-        /// <summary>Initializes the attribute.</summary>
+        /// <summary>Initializes the attribute; the library only declares it.</summary>
         public DataTypeDescriptorAttribute(Type descriptorType)
         {
-            this.DescriptorType = descriptorType;
         }
-
-        /// <summary>Gets the descriptor type.</summary>
-        public Type DescriptorType { get; }
     }
 
     /// <summary>
