@@ -32,11 +32,6 @@ namespace NationalInstruments.SoftFrontPanel.Model
         /// Analog channel 1.
         /// </summary>
         Ch1,
-
-        /// <summary>
-        /// Analog channel 2.
-        /// </summary>
-        Ch2,
     }
 
     /// <summary>
