@@ -328,6 +328,7 @@ namespace NationalInstruments.SoftFrontPanel.Controls
                 {
                     // A popup button can only capture the mouse when it is created with StaysOpen = true as otherwise it
                     // automatically releases the MouseCapture at the close of the popup control
+                    mouseDownOverPopup = false;
                     settingsPopup.StaysOpen = true;
                     CaptureMouse();
                     // The window is placed at the popup's screen position and the popup is closed
