@@ -308,6 +308,7 @@ namespace NationalInstruments.SoftFrontPanel.Controls
             // DefaultDropDownIndex all index this list in the same order.
             supportedMetricPrefixes.AddRange(metricPrefixes.OrderBy(prefix => prefix));
             UpdateShortcutKeys();
+            UpdateItemSource(digitPicker.FormattedValue);
 
             // Falls back to the smallest supported prefix when the requested zero prefix is not in
             // the set.
@@ -315,7 +316,12 @@ namespace NationalInstruments.SoftFrontPanel.Controls
                                 ? desiredInitialPrefixForZero
                                 : supportedMetricPrefixes.First();
             unitMagnitudeValueFormatter.PreferredDecimalPlacementForZero = prefixForZero.ExponentForPrefix();
-            UpdateItemSource(digitPicker.FormattedValue);
+            // The value is written again with the new prefix for zero, and the box selects the prefix
+            // it is shown in; the counter keeps that selection from rescaling the value.
+            digitPicker.ForceUpdateFormattedValue();
+            unregisterCounter++;
+            SelectedUnitControl.SelectedIndex = ((IDigitPickerDropDownStrategy)this).DefaultDropDownIndex;
+            unregisterCounter--;
         }
 
         IList<DigitPickerDropDownInfo> IDigitPickerDropDownStrategy.CreateDropDownSuggestions(string currentText, DigitPickerDropDownInfoFactory factory)

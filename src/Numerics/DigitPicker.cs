@@ -214,7 +214,8 @@ namespace NationalInstruments.SoftFrontPanel.Controls
 
         /// <summary>
         /// Gets or sets the formatter that writes the value; when null, the value is written in
-        /// base units down to the <see cref="Magnitude"/> digit.
+        /// base units by the formatter's rule: <see cref="DigitsToDisplay"/> significant digits,
+        /// and at least down to the <see cref="Magnitude"/> digit.
         /// </summary>
         public UnitMagnitudeValueFormatter ValueFormatter
         {
@@ -258,7 +259,7 @@ namespace NationalInstruments.SoftFrontPanel.Controls
         /// </summary>
         public void ForceUpdateFormattedValue()
         {
-            FormattedValue = valueFormatter != null ? valueFormatter.Format(Value) : FormatInBaseUnits(Value);
+            FormattedValue = valueFormatter != null ? valueFormatter.Format(Value) : FormatDigits(Value, DigitsToDisplay, -Magnitude);
             settingText = true;
             textBox.Text = FormattedValue;
             settingText = false;
@@ -271,6 +272,17 @@ namespace NationalInstruments.SoftFrontPanel.Controls
         {
             value = Math.Abs(value);
             return value < 1 || double.IsNaN(value) || double.IsInfinity(value) ? 1 : (int)Math.Floor(Math.Log10(value)) + 1;
+        }
+
+        /// <summary>
+        /// Writes a number with <paramref name="significantDigits"/> significant digits, and with
+        /// at least <paramref name="minimumDecimals"/> decimals, from 0 to 15 in all.
+        /// </summary>
+        internal static string FormatDigits(double value, int significantDigits, int minimumDecimals)
+        {
+            int decimals = Math.Max(significantDigits - IntegerDigits(value), minimumDecimals);
+            decimals = Math.Min(Math.Max(decimals, 0), 15);
+            return value.ToString("F" + decimals.ToString(CultureInfo.InvariantCulture), CultureInfo.CurrentCulture);
         }
 
         /// <inheritdoc/>
@@ -344,12 +356,6 @@ namespace NationalInstruments.SoftFrontPanel.Controls
 
             exponent = index < point ? digitsBetween : -digitsBetween - 1;
             return true;
-        }
-
-        private string FormatInBaseUnits(double value)
-        {
-            int decimals = Math.Min(Math.Max(-Magnitude, 0), 15);
-            return value.ToString("F" + decimals.ToString(CultureInfo.InvariantCulture), CultureInfo.CurrentCulture);
         }
 
         private int DisplayedPlacement()

@@ -1,7 +1,6 @@
 namespace NationalInstruments.SoftFrontPanel.Controls
 {
     using System;
-    using System.Globalization;
 
     using NationalInstruments.Controls;
 
@@ -72,10 +71,6 @@ namespace NationalInstruments.SoftFrontPanel.Controls
             }
 
             double scaled = value / Math.Pow(10, placement);
-            // Enough decimals for DigitsToDisplay significant digits and for the picker's stepped
-            // digit, so a step always shows.
-            int decimals = Math.Max(DigitsToDisplay - DigitPicker.IntegerDigits(scaled), placement - picker.Magnitude);
-            decimals = Math.Min(Math.Max(decimals, 0), 15);
 
             if (placement != decimalPlacement)
             {
@@ -87,7 +82,9 @@ namespace NationalInstruments.SoftFrontPanel.Controls
                 }
             }
 
-            return scaled.ToString("F" + decimals.ToString(CultureInfo.InvariantCulture), CultureInfo.CurrentCulture);
+            // Enough decimals for DigitsToDisplay significant digits and for the picker's stepped
+            // digit, so a step always shows.
+            return DigitPicker.FormatDigits(scaled, DigitsToDisplay, placement - picker.Magnitude);
         }
     }
 }
