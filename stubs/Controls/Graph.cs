@@ -103,7 +103,7 @@ namespace NationalInstruments.Controls
         /// <summary>Gets the scale that <paramref name="plot"/> uses in <paramref name="orientation"/>, or null.</summary>
         IScale GetAxis(IPlot plot, Orientation orientation);
 
-        /// <summary>Gets the size of the plot area, in device pixels when <paramref name="devicePixels"/> is set.</summary>
+        /// <summary>Gets the size of the plot area; the stand-in has no device-pixel size and reads no <paramref name="devicePixels"/>.</summary>
         Size GetPlotAreaSize(bool devicePixels);
     }
 
@@ -127,15 +127,7 @@ namespace NationalInstruments.Controls
         /// <inheritdoc/>
         Size IQueryableGraph.GetPlotAreaSize(bool devicePixels)
         {
-            var size = this.GetPlotAreaSize();
-            var source = devicePixels ? PresentationSource.FromVisual(this) : null;
-            if (source == null)
-            {
-                return size;
-            }
-
-            var toDevice = source.CompositionTarget.TransformToDevice;
-            return new Size(size.Width * toDevice.M11, size.Height * toDevice.M22);
+            return this.GetPlotAreaSize();
         }
 
         /// <summary>Gets the scale that the observer from <see cref="GetAxisCore"/> watches; throws for a plot the graph does not hold.</summary>
@@ -250,14 +242,6 @@ namespace NationalInstruments.Controls
                     this.receivedData[entry.Key] = entry.Value;
                 }
             }
-        }
-
-        /// <summary>Replaces the data entries with the logical sources that the processor splits <paramref name="dataSource"/> into.</summary>
-        public void SetDataSource(object dataSource)
-        {
-            var sources = this.processor.SplitDataSource(dataSource).ToList();
-            this.data.Clear();
-            sources.ForEach(this.data.Add);
         }
 
         private void OnAxesChanged(object sender, NotifyCollectionChangedEventArgs e)

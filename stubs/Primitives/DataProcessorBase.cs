@@ -44,7 +44,7 @@ namespace NationalInstruments.Controls.Primitives
         /// <summary>Maps the raw data again; returns whether it was done.</summary>
         protected abstract bool RemapDataCore(ICollection<int> dataIndices);
 
-        /// <summary>Splits a data source into logical data sources.</summary>
+        /// <summary>Splits a data source into logical data sources; the stand-in graph never calls it.</summary>
         protected abstract IEnumerable<object> SplitDataSourceCore(object dataSource);
 
         internal void SetOwner(GraphBase owner)
@@ -61,11 +61,6 @@ namespace NationalInstruments.Controls.Primitives
         internal bool RemapData(ICollection<int> dataIndices)
         {
             return this.RemapDataCore(dataIndices);
-        }
-
-        internal IEnumerable<object> SplitDataSource(object dataSource)
-        {
-            return this.SplitDataSourceCore(dataSource);
         }
     }
 }
