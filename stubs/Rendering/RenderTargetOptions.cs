@@ -1,5 +1,6 @@
 // Stand-in for the vendor's render target options (NationalInstruments.Controls.Rendering): the
-// options that say how a renderer's figures are drawn. The stand-in keeps them; nothing is drawn.
+// options that say how a renderer's figures are drawn. The render target reads the stroke and fill
+// properties from them; settings and events are kept and not read.
 using System;
 using System.Linq;
 using System.Windows;
@@ -68,20 +69,24 @@ namespace NationalInstruments.Controls.Rendering
     /// </summary>
     public sealed class RenderTargetOption
     {
-        private RenderTargetOption(object key, object value)
+        private RenderTargetOption(object key, object value, bool isBinding = false)
         {
             this.Key = key;
             this.Value = value;
+            this.IsBinding = isBinding;
         }
 
         internal object Key { get; }
 
         internal object Value { get; }
 
+        /// <summary>Gets whether <see cref="Value"/> is a dependency property of the options' owner.</summary>
+        internal bool IsBinding { get; }
+
         /// <summary>Creates an option whose value follows <paramref name="source"/> on the options' owner.</summary>
         public static RenderTargetOption CreateBinding(RenderTargetOptionsProperty property, DependencyProperty source)
         {
-            return new RenderTargetOption(property, source);
+            return new RenderTargetOption(property, source, true);
         }
 
         /// <summary>Creates an option of a fixed value.</summary>
@@ -126,6 +131,21 @@ namespace NationalInstruments.Controls.Rendering
         {
             var kept = this.options.Where(existing => !existing.Key.Equals(option.Key));
             return new RenderTargetOptions(this.Owner, kept.Concat(new[] { option }).ToArray());
+        }
+
+        /// <summary>
+        /// Gets the value of <paramref name="property"/>, or null when it is not given: a bound
+        /// option's value is read now from the owner, which must then be a DependencyObject.
+        /// </summary>
+        internal object GetValue(RenderTargetOptionsProperty property)
+        {
+            var option = this.options.LastOrDefault(existing => existing.Key.Equals(property));
+            if (option == null)
+            {
+                return null;
+            }
+
+            return option.IsBinding ? ((DependencyObject)this.Owner).GetValue((DependencyProperty)option.Value) : option.Value;
         }
     }
 }
