@@ -1,6 +1,7 @@
 // Stand-in for the vendor's digital plot renderer base (NationalInstruments.Controls): its stroke
 // properties, its render hook and the vertical positions of a plot, which come from the digital
-// axis's mapper. The stand-in host draws nothing, so it calls no render hook.
+// axis's mapper. MixedGraph's render pass calls the hook through RenderGraph for each shown digital
+// plot that has this renderer.
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Media;
@@ -39,6 +40,12 @@ namespace NationalInstruments.Controls
 
         /// <summary>Gets the ways of rendering supported.</summary>
         public abstract SupportedRenderModes SupportedRenderModes { get; }
+
+        /// <summary>Renders one digital plot: calls <see cref="RenderGraphCore"/>.</summary>
+        public void RenderGraph(DigitalPlotRenderArgs renderArgs)
+        {
+            this.RenderGraphCore(renderArgs);
+        }
 
         /// <summary>Renders one digital plot.</summary>
         protected abstract void RenderGraphCore(DigitalPlotRenderArgs renderArgs);

@@ -1,6 +1,7 @@
 // Stand-in for the vendor's graph host (NationalInstruments.Controls): the plots, the owner graph
 // (GraphBase) and MixedGraph, which hands its data and axis-range changes to its DataProcessorBase
-// and keeps the mapped data that comes back. Nothing is drawn.
+// and keeps the mapped data that comes back. Its render pass draws each shown digital plot through
+// the plot's renderer, then the renderables added to the graph; analog plots are not drawn.
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -8,8 +9,11 @@ using System.Collections.Specialized;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Media;
 using NationalInstruments.Controls.Data;
 using NationalInstruments.Controls.Primitives;
+using NationalInstruments.Controls.Rendering;
+using NationalInstruments.DataInfrastructure;
 
 namespace NationalInstruments.Controls
 {
@@ -42,6 +46,9 @@ namespace NationalInstruments.Controls
     /// </summary>
     public sealed class DigitalPlot
     {
+        private DigitalPlotRenderer renderer;
+        private bool renderGroup;
+
         internal DigitalPlot()
         {
         }
@@ -51,6 +58,36 @@ namespace NationalInstruments.Controls
 
         /// <summary>Gets the graph that holds the plot.</summary>
         public MixedGraph GraphParent { get; internal set; }
+
+        /// <summary>Gets or sets the renderer that draws the plot; a plot with none is not drawn.</summary>
+        public DigitalPlotRenderer Renderer
+        {
+            get
+            {
+                return this.renderer;
+            }
+
+            set
+            {
+                this.renderer = value;
+                this.GraphParent?.InvalidateVisual();
+            }
+        }
+
+        /// <summary>Gets or sets whether the plot's lines are drawn together as one group, as a bus is.</summary>
+        public bool RenderGroup
+        {
+            get
+            {
+                return this.renderGroup;
+            }
+
+            set
+            {
+                this.renderGroup = value;
+                this.GraphParent?.InvalidateVisual();
+            }
+        }
     }
 
     /// <summary>
@@ -70,6 +107,12 @@ namespace NationalInstruments.Controls
 
         /// <summary>Gets the analog plot; its scales are set by the graph's caller.</summary>
         public Plot AnalogPlot { get; }
+
+        /// <summary>Gets the digital plot; its renderer is set by the graph's caller.</summary>
+        public DigitalPlot DigitalPlot
+        {
+            get { return this.digitalPlot; }
+        }
 
         /// <summary>Gets the plot shown: the digital plot while the raw data holds digital samples, else the analog plot.</summary>
         public object ActualPlot { get; private set; }
@@ -118,7 +161,7 @@ namespace NationalInstruments.Controls
         /// <inheritdoc/>
         public abstract IList<IPlot> AllPlots { get; }
 
-        /// <summary>Gets the size of the plot area: the graph's render size, as nothing else is drawn.</summary>
+        /// <summary>Gets the size of the plot area: the graph's render size, as no axes or labels are drawn.</summary>
         public Size GetPlotAreaSize()
         {
             return this.RenderSize;
@@ -154,6 +197,8 @@ namespace NationalInstruments.Controls
     /// hands them to the processor, and a change of the range of an axis in <see cref="Axes"/> or of
     /// <see cref="DigitalAxis"/> asks the processor to invalidate and to remap the plots that use it.
     /// The mapped data comes back through <see cref="ReceiveData"/> and is kept in <see cref="ReceivedData"/>.
+    /// New mapped data, and a renderable in <see cref="Renderers"/> raising Invalidated, ask for a
+    /// new render pass (<see cref="OnRender"/>).
     /// </summary>
     public abstract class MixedGraph : GraphBase
     {
@@ -165,7 +210,9 @@ namespace NationalInstruments.Controls
         private readonly Dictionary<int, RelativeDataCollection> receivedData = new Dictionary<int, RelativeDataCollection>();
         private readonly Dictionary<int, object> pendingData = new Dictionary<int, object>();
         private readonly HashSet<IScale> pendingScales = new HashSet<IScale>();
+        private readonly ObservableCollection<IRenderable> renderers = new ObservableCollection<IRenderable>();
         private List<Axis<double>> watchedAxes = new List<Axis<double>>();
+        private List<IRenderable> watchedRenderers = new List<IRenderable>();
         private bool handingOn;
 
         /// <summary>
@@ -181,6 +228,7 @@ namespace NationalInstruments.Controls
             this.axes.CollectionChanged += this.OnAxesChanged;
             this.plots.CollectionChanged += this.OnPlotsChanged;
             this.data.CollectionChanged += this.OnDataChanged;
+            this.renderers.CollectionChanged += this.OnRenderersChanged;
             processor.SetOwner(this);
         }
 
@@ -217,6 +265,12 @@ namespace NationalInstruments.Controls
         /// <summary>Gets the vertical axis of the digital plots.</summary>
         public DigitalAxis DigitalAxis { get; }
 
+        /// <summary>Gets the renderables drawn over the plots, in order, at each render pass.</summary>
+        public IList<IRenderable> Renderers
+        {
+            get { return this.renderers; }
+        }
+
         /// <summary>Gets the last mapped data of each plot, by plot index.</summary>
         public IReadOnlyDictionary<int, RelativeDataCollection> ReceivedData
         {
@@ -242,6 +296,47 @@ namespace NationalInstruments.Controls
                     this.receivedData[entry.Key] = entry.Value;
                 }
             }
+
+            this.InvalidateVisual();
+        }
+
+        /// <summary>
+        /// The render pass: over a render target of the plot area, renders each shown digital plot
+        /// that has a renderer and mapped data, with the samples that its mapped times carry in
+        /// their "Digital Data" trait, then each renderable in <see cref="Renderers"/>.
+        /// </summary>
+        protected override void OnRender(DrawingContext drawingContext)
+        {
+            var size = this.GetPlotAreaSize();
+            if (size.Width <= 0 || size.Height <= 0)
+            {
+                return;
+            }
+
+            var target = new DrawingContextRenderTarget(drawingContext, size, VisualTreeHelper.GetDpi(this).PixelsPerDip);
+            foreach (var plot in this.plots.Where(plot => plot.Visibility == Visibility.Visible))
+            {
+                var digitalPlot = plot.ActualPlot as DigitalPlot;
+                RelativeDataCollection mapped;
+                if (digitalPlot == null || digitalPlot.Renderer == null
+                    || !this.receivedData.TryGetValue(digitalPlot.Index, out mapped) || mapped.Count == 0)
+                {
+                    continue;
+                }
+
+                var samples = NamedValueTrait.GetNamedTraits(mapped[0].Traits, "Digital Data")
+                    .Select(trait => trait.Value).OfType<Buffer<DigitalSample>>().FirstOrDefault();
+                if (samples != null && samples.Size > 0)
+                {
+                    digitalPlot.Renderer.RenderGraph(new DigitalPlotRenderArgs(target, digitalPlot, samples, mapped, digitalPlot.RenderGroup));
+                }
+            }
+
+            var renderArgs = new RenderArgs(target);
+            foreach (var renderable in this.renderers)
+            {
+                renderable.Render(renderArgs);
+            }
         }
 
         private void OnAxesChanged(object sender, NotifyCollectionChangedEventArgs e)
@@ -252,6 +347,19 @@ namespace NationalInstruments.Controls
             this.allScales.Clear();
             this.allScales.AddRange(this.axes.Concat(new IScale[] { this.DigitalAxis })
                 .Select(scale => new CartesianScaleObserver(this, scale)));
+        }
+
+        private void OnRenderersChanged(object sender, NotifyCollectionChangedEventArgs e)
+        {
+            this.watchedRenderers.ForEach(renderable => renderable.Invalidated -= this.OnRenderableInvalidated);
+            this.watchedRenderers = this.renderers.ToList();
+            this.watchedRenderers.ForEach(renderable => renderable.Invalidated += this.OnRenderableInvalidated);
+            this.InvalidateVisual();
+        }
+
+        private void OnRenderableInvalidated(object sender, RenderInvalidatedEventArgs e)
+        {
+            this.InvalidateVisual();
         }
 
         private void OnPlotsChanged(object sender, NotifyCollectionChangedEventArgs e)
@@ -272,6 +380,7 @@ namespace NationalInstruments.Controls
                 this.pendingData.Clear();
                 this.receivedData.Clear();
                 this.processor.ClearDataSource();
+                this.InvalidateVisual();
                 return;
             }
 

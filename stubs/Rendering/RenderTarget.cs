@@ -1,6 +1,6 @@
 // Stand-in for the vendor's rendering surface (NationalInstruments.Controls.Rendering): the render
-// target that renderers draw on, the render arguments, and the renderable contract. The stand-in
-// host renders nothing, so it has no render target of its own.
+// target that renderers draw on, the render arguments, and the renderable contract. MixedGraph's
+// render pass draws through DrawingContextRenderTarget.
 using System;
 using System.Globalization;
 using System.Windows;
@@ -119,6 +119,9 @@ namespace NationalInstruments.Controls.Rendering
     {
         /// <summary>Gets the ways of rendering supported.</summary>
         SupportedRenderModes SupportedRenderModes { get; }
+
+        /// <summary>Raised when what the renderable draws has changed.</summary>
+        event EventHandler<RenderInvalidatedEventArgs> Invalidated;
 
         /// <summary>Renders.</summary>
         void Render(RenderArgs renderArgs);
