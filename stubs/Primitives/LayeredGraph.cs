@@ -1,5 +1,6 @@
 // Stand-in for the vendor's graph layers (NationalInstruments.Controls.Primitives): the layer that a
-// renderer asks to be drawn in, kept as an attached property. Nothing is drawn.
+// renderer asks to be drawn in, kept as an attached property. The stand-in graph does not read it:
+// it draws its renderables in the order they were added, over the digital plots.
 using System.Windows;
 
 namespace NationalInstruments.Controls.Primitives
