@@ -135,13 +135,10 @@ namespace NationalInstruments.Controls.Rendering
         /// <summary>Initializes the presentation of a value drawn in <paramref name="renderArgs"/>.</summary>
         public ValuePresenterArgs(RenderArgs renderArgs, CultureInfo culture, Brush foreground, double fontSize)
         {
-            this.RenderArgs = renderArgs;
             this.Culture = culture;
             this.Foreground = foreground;
             this.FontSize = fontSize;
         }
-
-        internal RenderArgs RenderArgs { get; }
 
         internal CultureInfo Culture { get; }
 
