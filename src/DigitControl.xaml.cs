@@ -552,17 +552,16 @@ namespace NationalInstruments.SoftFrontPanel.Controls
                 int exponent = prefix.ExponentForPrefix();
                 bool isVisible = this.Range.Contains(numericValue * Math.Pow(10, exponent));
 
-                var txt = new TextBlock
+                var item = new ComboBoxItem
                 {
-                    VerticalAlignment = VerticalAlignment.Center,
+                    Content = prefix.StringForPrefix() + Units,
+                    VerticalContentAlignment = VerticalAlignment.Center,
                     FontFamily = UnitComboFontFamily,
-                    HorizontalAlignment = HorizontalAlignment.Left
+                    HorizontalContentAlignment = HorizontalAlignment.Left,
+                    Opacity = isVisible ? 1 : 0.5,
+                    IsEnabled = isVisible
                 };
-                txt.SetResourceReference(TextBlock.ForegroundProperty, "TextBrush");
-                txt.Inlines.Add(prefix.StringForPrefix() + Units);
-                txt.Opacity = isVisible ? 1 : 0.5;
-
-                var item = new ComboBoxItem { Content = txt, IsEnabled = isVisible };
+                item.SetResourceReference(ComboBoxItem.ForegroundProperty, "TextBrush");
                 SelectedUnitControl.Items.Add(item);
             }
 
