@@ -675,10 +675,10 @@ namespace NationalInstruments.SoftFrontPanel.Controls
 			private static double DistanceToLocationSquared(
 				MsoMeasurementPointIndicator pointIndicator, Point location, FrameworkElement sender)
 			{
-				var pointX = pointIndicator.RelativeTime * sender.Width;
+				var pointX = pointIndicator.RelativeTime * sender.ActualWidth;
 				// The voltage is flipped because relative voltage 0 is at the bottom, while pixel
 				// Y increases downward.
-				var pointY = (1.0 - pointIndicator.RelativeVoltage) * sender.Height;
+				var pointY = (1.0 - pointIndicator.RelativeVoltage) * sender.ActualHeight;
 				var distanceSquared = Math.Pow(location.X - pointX, 2) + Math.Pow(location.Y - pointY, 2);
 
 				// No need to get square root

@@ -1,7 +1,8 @@
 // Stand-in for the vendor's graph host (NationalInstruments.Controls): the plots, the owner graph
 // (GraphBase) and MixedGraph, which hands its data and axis-range changes to its DataProcessorBase
 // and keeps the mapped data that comes back. Its render pass draws each shown digital plot through
-// the plot's renderer, then the renderables added to the graph; analog plots are not drawn.
+// the plot's renderer, then the renderables added to the graph; analog plots are not drawn. The
+// graph calls the MouseMove and MouseLeave handlers of the options its last render pass drew with.
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -9,6 +10,7 @@ using System.Collections.Specialized;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Input;
 using System.Windows.Media;
 using NationalInstruments.Controls.Data;
 using NationalInstruments.Controls.Primitives;
@@ -198,7 +200,8 @@ namespace NationalInstruments.Controls
     /// <see cref="DigitalAxis"/> asks the processor to invalidate and to remap the plots that use it.
     /// The mapped data comes back through <see cref="ReceiveData"/> and is kept in <see cref="ReceivedData"/>.
     /// New mapped data, and a renderable in <see cref="Renderers"/> raising Invalidated, ask for a
-    /// new render pass (<see cref="OnRender"/>).
+    /// new render pass (<see cref="OnRender"/>). The mouse moving over, or leaving, what that pass
+    /// drew calls the MouseMove or MouseLeave handlers of the options it was drawn with.
     /// </summary>
     public abstract class MixedGraph : GraphBase
     {
@@ -213,6 +216,7 @@ namespace NationalInstruments.Controls
         private readonly ObservableCollection<IRenderable> renderers = new ObservableCollection<IRenderable>();
         private List<Axis<double>> watchedAxes = new List<Axis<double>>();
         private List<IRenderable> watchedRenderers = new List<IRenderable>();
+        private HashSet<(RenderTargetOptionsEvent Event, EventHandler Handler)> mouseHandlers = new HashSet<(RenderTargetOptionsEvent, EventHandler)>();
         private bool handingOn;
 
         /// <summary>
@@ -313,7 +317,7 @@ namespace NationalInstruments.Controls
                 return;
             }
 
-            var target = new DrawingContextRenderTarget(drawingContext, size, VisualTreeHelper.GetDpi(this).PixelsPerDip);
+            var target = new DrawingContextRenderTarget(drawingContext, size, VisualTreeHelper.GetDpi(this).PixelsPerDip, this.Foreground);
             foreach (var plot in this.plots.Where(plot => plot.Visibility == Visibility.Visible))
             {
                 var digitalPlot = plot.ActualPlot as DigitalPlot;
@@ -336,6 +340,30 @@ namespace NationalInstruments.Controls
             foreach (var renderable in this.renderers)
             {
                 renderable.Render(renderArgs);
+            }
+
+            this.mouseHandlers = target.MouseHandlers;
+        }
+
+        /// <inheritdoc/>
+        protected override void OnMouseMove(MouseEventArgs e)
+        {
+            base.OnMouseMove(e);
+            this.CallMouseHandlers(RenderTargetOptionsEvent.MouseMove, e);
+        }
+
+        /// <inheritdoc/>
+        protected override void OnMouseLeave(MouseEventArgs e)
+        {
+            base.OnMouseLeave(e);
+            this.CallMouseHandlers(RenderTargetOptionsEvent.MouseLeave, e);
+        }
+
+        private void CallMouseHandlers(RenderTargetOptionsEvent renderEvent, MouseEventArgs e)
+        {
+            foreach (var entry in this.mouseHandlers.Where(entry => entry.Event == renderEvent))
+            {
+                entry.Handler(this, e);
             }
         }
 

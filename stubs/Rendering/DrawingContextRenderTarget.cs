@@ -1,7 +1,7 @@
 // Stand-in for the vendor's render target (NationalInstruments.Controls.Rendering): the surface that
 // MixedGraph hands its renderers in each render pass. It draws what they ask for on a WPF
-// DrawingContext with the stroke and fill of the options given, at once: no hit testing, no mouse
-// events, no caching or batching.
+// DrawingContext with the stroke and fill of the options given, at once, and records the MouseMove and
+// MouseLeave handlers of those options for the graph to call: no hit testing, no caching or batching.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -25,23 +25,30 @@ namespace NationalInstruments.Controls.Rendering
 
         private readonly DrawingContext context;
         private readonly double pixelsPerDip;
+        private readonly Brush foreground;
 
-        public DrawingContextRenderTarget(DrawingContext context, Size size, double pixelsPerDip)
+        public DrawingContextRenderTarget(DrawingContext context, Size size, double pixelsPerDip, Brush foreground)
         {
             this.context = context;
             this.Size = size;
             this.pixelsPerDip = pixelsPerDip;
+            this.foreground = foreground;
         }
 
         public Size Size { get; }
 
+        /// <summary>Gets the MouseMove and MouseLeave handlers of the options drawn with so far, each once.</summary>
+        internal HashSet<(RenderTargetOptionsEvent Event, EventHandler Handler)> MouseHandlers { get; } = new HashSet<(RenderTargetOptionsEvent, EventHandler)>();
+
         public void DrawLines(RenderTargetOptions options, Buffer<double> x, Buffer<double> y)
         {
+            this.RecordMouseHandlers(options);
             this.context.DrawGeometry(null, GetPen(options), this.MakeFigures(x, y, false));
         }
 
         public void DrawArea(RenderTargetOptions options, Buffer<double> x, Buffer<double> y)
         {
+            this.RecordMouseHandlers(options);
             this.context.DrawGeometry(GetFill(options), null, this.MakeFigures(x, y, true));
         }
 
@@ -55,6 +62,7 @@ namespace NationalInstruments.Controls.Rendering
 
         public void DrawShape(RenderTargetOptions options, Point position, PointShape shape, Size size)
         {
+            this.RecordMouseHandlers(options);
             var center = this.ToPixels(position);
             if (shape == PointShape.Ellipse)
             {
@@ -69,6 +77,7 @@ namespace NationalInstruments.Controls.Rendering
 
         public void DrawLine(RenderTargetOptions options, Point start, Point end)
         {
+            this.RecordMouseHandlers(options);
             var pen = GetPen(options);
             if (pen != null)
             {
@@ -79,7 +88,7 @@ namespace NationalInstruments.Controls.Rendering
         /// <summary>
         /// Draws <paramref name="value"/> in the formatter's font (when it is a
         /// <see cref="GeneralValueFormatter"/> with one), on one line cut to the area, which is
-        /// taken no larger than the target.
+        /// taken no larger than the target, in the foreground of the args or else of the graph.
         /// </summary>
         public void DrawValue(ValueFormatter formatter, ValuePresenterArgs args, string value, Point position, PointAlignment alignment, Vector offset, Size area)
         {
@@ -90,7 +99,7 @@ namespace NationalInstruments.Controls.Rendering
                 FlowDirection.LeftToRight,
                 new Typeface(family, FontStyles.Normal, FontWeights.Normal, FontStretches.Normal),
                 args.FontSize,
-                args.Foreground,
+                args.Foreground ?? this.foreground,
                 this.pixelsPerDip);
             text.MaxLineCount = 1;
             text.Trimming = TextTrimming.CharacterEllipsis;
@@ -100,6 +109,18 @@ namespace NationalInstruments.Controls.Rendering
             var anchor = this.ToPixels(position + offset);
             var left = alignment == PointAlignment.MiddleCenter ? anchor.X - (text.Width / 2) : anchor.X;
             this.context.DrawText(text, new Point(left, anchor.Y - (text.Height / 2)));
+        }
+
+        private void RecordMouseHandlers(RenderTargetOptions options)
+        {
+            foreach (var renderEvent in new[] { RenderTargetOptionsEvent.MouseMove, RenderTargetOptionsEvent.MouseLeave })
+            {
+                var handler = options.GetHandler(renderEvent);
+                if (handler != null)
+                {
+                    this.MouseHandlers.Add((renderEvent, handler));
+                }
+            }
         }
 
         private static Pen GetPen(RenderTargetOptions options)

@@ -147,5 +147,11 @@ namespace NationalInstruments.Controls.Rendering
 
             return option.IsBinding ? ((DependencyObject)this.Owner).GetValue((DependencyProperty)option.Value) : option.Value;
         }
+
+        /// <summary>Gets the handler of <paramref name="renderEvent"/>, or null when it is not given.</summary>
+        internal EventHandler GetHandler(RenderTargetOptionsEvent renderEvent)
+        {
+            return (EventHandler)this.options.LastOrDefault(existing => existing.Key.Equals(renderEvent))?.Value;
+        }
     }
 }
