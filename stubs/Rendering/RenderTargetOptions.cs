@@ -1,6 +1,6 @@
 // Stand-in for the vendor's render target options (NationalInstruments.Controls.Rendering): the
 // options that say how a renderer's figures are drawn. The render target reads the stroke and fill
-// properties from them; settings and events are kept and not read.
+// properties and the mouse event handlers from them; settings are kept and not read.
 using System;
 using System.Linq;
 using System.Windows;
