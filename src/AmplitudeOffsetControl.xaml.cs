@@ -136,6 +136,8 @@ namespace NationalInstruments.SoftFrontPanel.Controls
 
         private bool? is100PercentDpi = null;
 
+        private bool isAssigningCoercedValue;
+
         /// <summary>
         /// Initializes a new instance of the AmplitudeOffsetControl class.
         /// </summary>
@@ -489,13 +491,13 @@ namespace NationalInstruments.SoftFrontPanel.Controls
         private static void OnAmplitudeChanged(DependencyObject o, DependencyPropertyChangedEventArgs e)
         {
             var control = (AmplitudeOffsetControl)o;
-            control.UpdateAmplitude();
+            control.UpdateAmplitude((double)e.OldValue);
         }
 
         private static void OnOffsetChanged(DependencyObject o, DependencyPropertyChangedEventArgs e)
         {
             var control = (AmplitudeOffsetControl)o;
-            control.UpdateOffset();
+            control.UpdateOffset((double)e.OldValue);
         }
 
         private static void OnLinkedChanged(DependencyObject o, DependencyPropertyChangedEventArgs e)
@@ -716,14 +718,20 @@ namespace NationalInstruments.SoftFrontPanel.Controls
 
         /// <summary>
         /// Assigning the coerced value back re-enters this method through OnAmplitudeChanged.
-        /// Because WPF only raises the callback on a real change, the second pass finds the value
-        /// already in range, so the recursion stops there.
+        /// That second pass returns at once, so only this pass reports the change, from the value
+        /// before the assignment to the coerced one.
         /// </summary>
-        private void UpdateAmplitude()
+        private void UpdateAmplitude(double previous)
         {
-            var previous = this.Amplitude;
+            if (this.isAssigningCoercedValue)
+            {
+                return;
+            }
+
             var actual = this.CoerceValueIntoAmplitudeRange(this.Amplitude);
+            this.isAssigningCoercedValue = true;
             this.Amplitude = actual;
+            this.isAssigningCoercedValue = false;
             this.UpdateControls();
 
             var e = new ValueChangedEventArgs<double>(previous, actual, PropertyChangeSource.User);
@@ -731,14 +739,20 @@ namespace NationalInstruments.SoftFrontPanel.Controls
         }
 
         /// <summary>
-        /// This works like UpdateAmplitude, with re-entry through OnOffsetChanged ending once the
-        /// offset is in range.
+        /// This works like UpdateAmplitude, with the re-entry through OnOffsetChanged returning at
+        /// once.
         /// </summary>
-        private void UpdateOffset()
+        private void UpdateOffset(double previous)
         {
-            var previous = this.Offset;
+            if (this.isAssigningCoercedValue)
+            {
+                return;
+            }
+
             var actual = this.CoerceValueIntoOffsetRange(this.Offset);
+            this.isAssigningCoercedValue = true;
             this.Offset = actual;
+            this.isAssigningCoercedValue = false;
             this.UpdateControls();
 
             var e = new ValueChangedEventArgs<double>(previous, actual, PropertyChangeSource.User);
