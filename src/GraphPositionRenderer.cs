@@ -373,11 +373,15 @@ namespace NationalInstruments.SoftFrontPanel.Controls
         {
             GraphPositionRenderer renderer = (GraphPositionRenderer) d;
             DoubleCollection newValues = (DoubleCollection) e.NewValue;
-            // DashArray must hold at least two values, dash then gap; fractional values are
-            // truncated to whole pixels. DashLength and GapLength changed directly do not update
-            // DashArray.
-            renderer.dashLength = (int) newValues[0];
-            renderer.gapLength = (int) newValues[1];
+            // The first two values are the dash then the gap; fractional values are truncated to
+            // whole pixels. A null DashArray, or one with fewer than two values, leaves the lengths
+            // as they are. DashLength and GapLength changed directly do not update DashArray.
+            if (newValues != null && newValues.Count >= 2)
+            {
+                renderer.dashLength = (int) newValues[0];
+                renderer.gapLength = (int) newValues[1];
+            }
+
             renderer.OnInvalidated();
         }
 
