@@ -172,9 +172,8 @@ namespace NationalInstruments.SoftFrontPanel.Controls
             // The left button shows only once content has been scrolled away from its left edge.
             ScrollLeftVisibility = e.HorizontalOffset > 0 ? Visibility.Visible : Visibility.Collapsed;
             // The right button shows while the visible width plus the offset still falls short of
-            // the content width, so it disappears when the right end is in view. ActualWidth
-            // includes the viewer's own chrome, not just the viewport.
-            ScrollRightVisibility = ActualWidth + e.HorizontalOffset < e.ExtentWidth
+            // the content width, so it disappears when the right end is in view.
+            ScrollRightVisibility = e.ViewportWidth + e.HorizontalOffset < e.ExtentWidth
                                         ? Visibility.Visible
                                         : Visibility.Collapsed;
             // Visibility is updated before the base call so handlers of ScrollChanged see buttons
@@ -211,8 +210,9 @@ namespace NationalInstruments.SoftFrontPanel.Controls
                 LineRight();
                 LineRight();
             }
-            // The base handler runs afterwards and may also act on the event, so vertical
-            // scrolling is not suppressed here.
+            // The event is marked handled first, so the base handler leaves it alone and does not
+            // also scroll vertically.
+            e.Handled = true;
             base.OnMouseWheel(e);
         }
     }

@@ -82,11 +82,9 @@ namespace NationalInstruments.SoftFrontPanel.Controls
             ScrollUpVisibility = e.VerticalOffset > 0 ? Visibility.Visible : Visibility.Collapsed;
 
             // The down button shows while the bottom of the viewport is above the end of the
-            // content. For example, with ActualHeight 200, offset 50 and extent 300 the visible
-            // area ends at 250, so the button stays visible. This uses the control's full
-            // ActualHeight rather than the viewport height, so borders or a horizontal scroll bar
-            // count as visible space.
-            ScrollDownVisibility = ActualHeight + e.VerticalOffset < e.ExtentHeight ? Visibility.Visible : Visibility.Collapsed;
+            // content. For example, with viewport height 200, offset 50 and extent 300 the visible
+            // area ends at 250, so the button stays visible.
+            ScrollDownVisibility = e.ViewportHeight + e.VerticalOffset < e.ExtentHeight ? Visibility.Visible : Visibility.Collapsed;
 
             // The base handler runs after both visibilities are set, so anything it raises already
             // sees the updated button state.
