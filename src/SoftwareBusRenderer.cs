@@ -48,7 +48,7 @@ namespace NationalInstruments.SoftFrontPanel.Controls
 			}
 
 			// This assumes at least one timing entry; BuildDecodedDataArrays always writes the
-			// final sample time as the last one.
+			// last packet's end time as the last one.
 			var startTime = busTiming[0];
 			var textLocation = new Point(0, verticalPositions[DigitalState.ForceOff]);
 			var textRenderAreaSize = new Size(0, 1); // Render area width and height must be >= 0
@@ -158,11 +158,13 @@ namespace NationalInstruments.SoftFrontPanel.Controls
 			}
 
 			var numTraits = lastIndex - firstIndex;
+			var lastEndTime = timing[timing.Size - 1];
 			// When the last kept trait is the end marker it has no packet of its own and only
-			// closes the previous one.
+			// closes the previous one, at the marker's time.
 			if (traits.Length > 0 && lastIndex > 0 && traits[lastIndex - 1].Value.ToString() == EndOfDecode)
 			{
 				--numTraits; // Ignore the trait after the last one because it just ends the last packet.
+				lastEndTime = timing[traits[lastIndex - 1].Scope.StartIndex.Value];
 			}
 
 			busData = new string[numTraits];
@@ -180,9 +182,8 @@ namespace NationalInstruments.SoftFrontPanel.Controls
 				busTiming[i] = timing[time];
 			}
 
-			// The final end time is the last sample, so the last packet extends to the end of the
-			// data.
-			busTiming[numTraits] = timing[timing.Size - 1];
+			// Without an end marker the last packet extends to the last sample.
+			busTiming[numTraits] = lastEndTime;
 
 			CoerceTimingToVisibleRange(angleWidth);
 		}
