@@ -159,11 +159,11 @@ namespace NationalInstruments.SoftFrontPanel.Controls
             // the indexer does.
             foreach (var plotIndex in this.rawDataCache.CurrentKeys)
             {
-                // Stops at the first cached index past the current plot count, so later indices in
-                // the enumeration are left with their old scales.
+                // A cached index past the current plot count is skipped; the indices after it in
+                // the enumeration still get their scales.
                 if (plotIndex >= queryableGraph.AllPlots.Count)
                 {
-                    return shouldInvalidate;
+                    continue;
                 }
 
                 var checkedPlot = queryableGraph.AllPlots[plotIndex];
@@ -206,44 +206,48 @@ namespace NationalInstruments.SoftFrontPanel.Controls
             #endregion
 
             // Set before any work so RemapDataCore and a nested ProcessDataCore back off until
-            // this pass ends; an exception below leaves it set.
+            // this pass ends; it is cleared even when the pass throws.
             this.processingData = true;
-
-            IDictionary<int, object> validData = new Dictionary<int, object>();
-            foreach (var plotIndex in changedData.Keys)
+            try
             {
-                // Plots whose axes are not ready are left out entirely, so their cached raw data
-                // keeps its previous value.
-                if (this.HasInitializedScales(plotIndex))
+                IDictionary<int, object> validData = new Dictionary<int, object>();
+                foreach (var plotIndex in changedData.Keys)
                 {
-                    validData.Add(plotIndex, changedData[plotIndex]);
+                    // Plots whose axes are not ready are left out entirely, so their cached raw data
+                    // keeps its previous value.
+                    if (this.HasInitializedScales(plotIndex))
+                    {
+                        validData.Add(plotIndex, changedData[plotIndex]);
+                    }
                 }
+
+                bool validSize = this.IsPlotAreaSizeValid();
+                // The size check result is passed on, but PublishRawData caches the data whatever its
+                // value.
+                this.PublishRawData(validData, validSize);
+
+                // Remove Mapping Data of Plots that are Hidden
+                IDictionary<int, object> validDataToMap = new Dictionary<int, object>();
+                foreach (var key in validData.Keys)
+                {
+                    // Collapsed plots still get their raw data cached above but are neither mapped nor
+                    // sent.
+                    if (this.Owner.AllPlots[key].Visibility != Visibility.Collapsed)
+                    {
+                        validDataToMap.Add(key, changedData[key]);
+                    }
+                }
+
+                this.MapData(validDataToMap.Keys);
+                // Must run after MapData so only plots left without mapped data get an empty
+                // placeholder, giving the graph one entry per plot.
+                this.PrepareEmptyDataForPublish();
+                this.SendDataToOwner(validDataToMap.Keys);
             }
-
-            bool validSize = this.IsPlotAreaSizeValid();
-            // The size check result is passed on, but PublishRawData caches the data whatever its
-            // value.
-            this.PublishRawData(validData, validSize);
-
-            // Remove Mapping Data of Plots that are Hidden
-            IDictionary<int, object> validDataToMap = new Dictionary<int, object>();
-            foreach (var key in validData.Keys)
+            finally
             {
-                // Collapsed plots still get their raw data cached above but are neither mapped nor
-                // sent.
-                if (this.Owner.AllPlots[key].Visibility != Visibility.Collapsed)
-                {
-                    validDataToMap.Add(key, changedData[key]);
-                }
+                this.processingData = false;
             }
-
-            this.MapData(validDataToMap.Keys);
-            // Must run after MapData so only plots left without mapped data get an empty
-            // placeholder, giving the graph one entry per plot.
-            this.PrepareEmptyDataForPublish();
-            this.SendDataToOwner(validDataToMap.Keys);
-
-            this.processingData = false;
         }
 
         /// <summary>
