@@ -246,10 +246,10 @@ namespace NationalInstruments.SoftFrontPanel.Controls
 
                     var min = value.Minimum;
                     var max = value.Maximum;
-                    // The range is mirrored into positive magnitudes. For example, (-10, 0)
-                    // becomes (0, 10), and the picker then shows 10 for -10 V. A range that
-                    // crosses zero, such as (-10, 10), becomes (10, 10) and collapses.
-                    tempRange = new Range<double>(max, -min);
+                    // The range is mirrored about zero. For example, (-10, 0) becomes (0, 10),
+                    // and the picker then shows 10 for -10 V; (-10, -2) becomes (2, 10), and a
+                    // bipolar (-10, 10) stays (-10, 10).
+                    tempRange = new Range<double>(-max, -min);
                 }
                 else
                 {
@@ -497,29 +497,28 @@ namespace NationalInstruments.SoftFrontPanel.Controls
         }
 
         /// <summary>
-        /// Both readbacks are faded by default. Only the active compliance mode is shown at full
-        /// opacity, and nothing is highlighted when the mode indicator is hidden or the mode is
-        /// None.
+        /// Both readbacks are shown at full opacity by default. In a compliance mode the other
+        /// readback is faded, and nothing is faded when the mode indicator is hidden or the mode
+        /// is None.
         /// </summary>
         private void UpdateOperatingModeVisibility()
         {
             const double FadeOpacity = 0.1;
             const double FullOpacity = 1;
 
-            double constantVoltageOpacity = FadeOpacity;
-            double constantCurrentOpacity = FadeOpacity;
+            double constantVoltageOpacity = FullOpacity;
+            double constantCurrentOpacity = FullOpacity;
 
-            // When the indicator is hidden, both readbacks stay faded. They do not go back to full
-            // opacity.
+            // When the indicator is hidden, both readbacks are shown at full opacity.
             if (this.OperatingModeVisibility == Visibility.Visible)
             {
                 switch (this.OperatingMode)
                 {
                     case VpsComplianceMode.ConstantVoltage:
-                        constantVoltageOpacity = FullOpacity;
+                        constantCurrentOpacity = FadeOpacity;
                         break;
                     case VpsComplianceMode.ConstantCurrent:
-                        constantCurrentOpacity = FullOpacity;
+                        constantVoltageOpacity = FadeOpacity;
                         break;
 
                     default:
