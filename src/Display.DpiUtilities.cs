@@ -23,7 +23,8 @@ namespace NationalInstruments.SoftFrontPanel.Controls
         /// <returns>X DPI factor.</returns>
         public static double GetXDpiFactor()
         {
-            using (System.Drawing.Graphics g = new Form().CreateGraphics())
+            using (var form = new Form())
+            using (System.Drawing.Graphics g = form.CreateGraphics())
             {
                 return g.DpiX / Windows100PercentDPI;
             }
@@ -35,7 +36,8 @@ namespace NationalInstruments.SoftFrontPanel.Controls
         /// <returns>Y DPI factor.</returns>
         public static double GetYDpiFactor()
         {
-            using (System.Drawing.Graphics g = new Form().CreateGraphics())
+            using (var form = new Form())
+            using (System.Drawing.Graphics g = form.CreateGraphics())
             {
                 return g.DpiY / Windows100PercentDPI;
             }
