@@ -31,8 +31,8 @@ namespace NationalInstruments.SoftFrontPanel.Controls
         /// <param name="propertyValueParent">The property value parent.</param>
         public SettingsWindow(UIElement propertyValueParent)
         {
-            // Every window registered here is unregistered in OnCloseButtonClick; a window closed
-            // some other way stays registered.
+            // Every window registered here is unregistered in OnCloseButtonClick or, when it is
+            // closed some other way, in OnClosed.
             GrayspaceHelper.Instance.RegisterGrayspace(this);
             if (propertyValueParent != null)
             {
@@ -105,6 +105,13 @@ namespace NationalInstruments.SoftFrontPanel.Controls
             }
 
             GrayspaceHelper.Instance.UnregisterGrayspace(this);
+        }
+
+        /// <inheritdoc />
+        protected override void OnClosed(EventArgs e)
+        {
+            GrayspaceHelper.Instance.UnregisterGrayspace(this);
+            base.OnClosed(e);
         }
     }
 }
