@@ -52,9 +52,11 @@ namespace NationalInstruments.SoftFrontPanel.Controls
             var key = new Tuple<IPlot, Orientation>(plot, orientation);
 
             // Digital and unwrapped plots are cached per plot and orientation. Analog plots are
-            // never cached, so a scale reassigned on the plot is picked up on the next call.
-            if (this.scaleMap.ContainsKey(key))
-                return this.scaleMap[key];
+            // never cached, so a scale reassigned on the plot is picked up on the next call. A
+            // cached null is looked up again, so an axis added later is found.
+            IScaleObserver cachedObserver;
+            if (this.scaleMap.TryGetValue(key, out cachedObserver) && cachedObserver != null)
+                return cachedObserver;
 
             MixedPlot mixedPlot;
 
@@ -72,16 +74,18 @@ namespace NationalInstruments.SoftFrontPanel.Controls
                 if (scaleObserver == null)
                 {
                     // If no published axis owns the scale, reuse the default observer cached for
-                    // this orientation: slot 0 is horizontal and slot 1 is vertical. Slot 2 is
-                    // never used here.
+                    // this orientation when it watches this scale (or there is no scale): slot 0 is
+                    // horizontal and slot 1 is vertical. Slot 2 is never used here.
                     scaleObserver = (orientation == Orientation.Horizontal) ? defaultScaleObservers[0] : defaultScaleObservers[1];
+                    if (scale != null && scaleObserver != null && !object.ReferenceEquals(scaleObserver.Value, scale))
+                        scaleObserver = null;
                 }
 
                 if (orientation == Orientation.Horizontal)
                 {
                     // A default observer is built only when neither a published axis nor a cached
-                    // one exists. The out argument stores it in the cache slot so later calls
-                    // reuse it.
+                    // one for this scale exists. The out argument stores it in the cache slot so
+                    // later calls reuse it.
                     return scaleObserver ?? UpdateCartesianDefaultScaleObserver(scale, orientation, out defaultScaleObservers[0]);
                 }
 
@@ -93,8 +97,8 @@ namespace NationalInstruments.SoftFrontPanel.Controls
                 if (orientation == Orientation.Horizontal)
                 {
                     var cartAxis1 = this.AllScales.Find(s => s.Value is ICartesianAxis && ((ICartesianAxis) s.Value).Orientation == orientation);
-                    // A null result from Find is cached as well, so an axis added later is not
-                    // found for this key.
+                    // A null result from Find is cached as well, but it is looked up again on the
+                    // next call.
                     this.scaleMap[key] = cartAxis1;
 
                     return cartAxis1;
