@@ -678,7 +678,7 @@ namespace NationalInstruments.SoftFrontPanel.Controls
             {
                 // The event always reports Code as the source, even when a drag caused the change,
                 // and the new value is read back from Position.
-                ValueChangedEventArgs<double> valueChangedEventArgs = new ValueChangedEventArgs<double>(0, ui.Position, PropertyChangeSource.Code);
+                ValueChangedEventArgs<double> valueChangedEventArgs = new ValueChangedEventArgs<double>((double)e.OldValue, ui.Position, PropertyChangeSource.Code);
                 ui.PositionChanged(ui, valueChangedEventArgs); 
             }
         }
@@ -965,9 +965,10 @@ namespace NationalInstruments.SoftFrontPanel.Controls
             // release the capture of the mouse so we get normal events
             layoutPanel.ReleaseMouseCapture();
             
-            // With no net movement since the press, the release is reported as a click and no
-            // PositionChangeCompleted is raised. The drag cursor is not cleared in this branch.
-            if (!DidMouseMove(e))
+            // With no net movement since the press and no drag started, the release is reported
+            // as a click and no PositionChangeCompleted is raised. A drag that ends back at the
+            // press point is completed.
+            if (!DidMouseMove(e) && notifyStartedEvent)
             {
                 // the mouse didn't move so the position change events do not happen (no claim on capture)
                 OnClick();
