@@ -61,11 +61,11 @@ namespace NationalInstruments.SoftFrontPanel.Controls {
         }
         
         public System.Collections.ObjectModel.ReadOnlyCollection<System.Type> GetDimensionDataTypes(AnalogWaveform value, NationalInstruments.DataInfrastructure.Trait decomposeOption) {
-            // This check leaves out the null-Intensity test that Decompose makes. With Digital
-            // mode, phosphor enabled and no intensity data, the types reported here (int, int,
-            // byte) differ from the two buffers Decompose returns.
+            // This makes the same digital phosphor test as Decompose, so the types match the
+            // buffers it returns.
             if (((value.Waveform.SampleMode.CurrentValue == NationalInstruments.SoftFrontPanel.Model.MsoSampleMode.Digital) 
-                        && !value.DisableDigitalPhosphor)) {
+                        && !value.DisableDigitalPhosphor
+                        && (value.Waveform.Intensity != null))) {
                 System.Type[] dataTypes = new System.Type[] {
                         typeof(int),
                         typeof(int),
