@@ -187,10 +187,6 @@ namespace NationalInstruments.SoftFrontPanel.Controls
                 return;
             }
 
-            // Every template part and the parent window must exist; none of the lookups below are
-            // checked for null.
-            parentWindow = this.GetParentWindow();
-
             // On a template re-apply, handlers tied to the old parts and parent window are
             // detached and any open window is closed, so neither handler nor window stays linked
             // to parts being replaced.
@@ -203,6 +199,10 @@ namespace NationalInstruments.SoftFrontPanel.Controls
                     settingsWindow.Close();
                 }
             }
+
+            // Every template part and the parent window must exist; none of the lookups below are
+            // checked for null.
+            parentWindow = this.GetParentWindow();
 
             settingsButtonDecorator = GetTemplateChild(settingsButtonDecoratorTemplatePartName) as Decorator;
 
