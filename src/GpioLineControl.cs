@@ -101,10 +101,10 @@ namespace NationalInstruments.SoftFrontPanel.Controls
             EventHandler<ValueChangedEventArgs<GpioLineState>> handler = StateChanged;
             if (handler != null)
             {
-                // The event reports Input as the old value and the current State as the new one,
-                // whatever State was before, and the source is always Interaction because only a
+                // A click does not change State, so the event reports the current State as both
+                // the old and the new value, and the source is always Interaction because only a
                 // click raises it.
-                handler(this, new ValueChangedEventArgs<GpioLineState>(GpioLineState.Input, State, PropertyChangeSource.Interaction));
+                handler(this, new ValueChangedEventArgs<GpioLineState>(State, State, PropertyChangeSource.Interaction));
             }
         }
     }
