@@ -96,18 +96,18 @@ namespace NationalInstruments.SoftFrontPanel.Controls
             {
                 if (orientation == Orientation.Horizontal)
                 {
-                    var cartAxis1 = this.AllScales.Find(s => s.Value is ICartesianAxis && ((ICartesianAxis) s.Value).Orientation == orientation);
+                    var cartAxis = this.AllScales.Find(s => s.Value is ICartesianAxis && ((ICartesianAxis) s.Value).Orientation == orientation);
                     // A null result from Find is cached as well, but it is looked up again on the
                     // next call.
-                    this.scaleMap[key] = cartAxis1;
+                    this.scaleMap[key] = cartAxis;
 
-                    return cartAxis1;
+                    return cartAxis;
                 }
 
-                var axis1 = this.AllScales.Find(s => s.Value is DigitalAxis);
-                this.scaleMap[key] = axis1;
+                var digitalAxis = this.AllScales.Find(s => s.Value is DigitalAxis);
+                this.scaleMap[key] = digitalAxis;
 
-                return axis1;
+                return digitalAxis;
             }
 
             // A plot that does not unwrap to a MixedPlot gets the same axes as a non-analog mixed

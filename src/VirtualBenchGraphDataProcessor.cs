@@ -313,13 +313,13 @@ namespace NationalInstruments.SoftFrontPanel.Controls
             {
                 if (buffer.DataType == typeof(DigitalState))
                 {
-                    var tempBuffer = (Buffer<DigitalState>)buffer;
+                    var digitalStateBuffer = (Buffer<DigitalState>)buffer;
                     // Digital states become DigitalSample buffers carrying the source traits, and
                     // a "Largest Sample Size" trait of 1 is added.
-                    var analogBuffer = tempBuffer.Transform(dState
+                    var digitalSampleBuffer = digitalStateBuffer.Transform(dState
                         => DigitalSample.FromDigitalState(dState), Unit.None, buffer.Traits);
-                    analogBuffer.Traits.Add(new NamedValueTrait("Largest Sample Size", 1));
-                    buffers.Add(analogBuffer);
+                    digitalSampleBuffer.Traits.Add(new NamedValueTrait("Largest Sample Size", 1));
+                    buffers.Add(digitalSampleBuffer);
                     continue;
                 }
 
@@ -418,12 +418,12 @@ namespace NationalInstruments.SoftFrontPanel.Controls
                 {
                     if (dataBufferIsAnalog || dataBufferIsXYAnalog)
                     {
-                        var que = (MixedGraph)this.Owner;
+                        var mixedGraph = (MixedGraph)this.Owner;
                         if ((this.Owner.Data[key] is AnalogWaveform || this.Owner.Data[key] is XYWaveform))
                         {
-                            var mixedPlot = que.Plots[key].AnalogPlot;
-                            if (mixedPlot.HorizontalScale == null ||
-                                mixedPlot.VerticalScale == null)
+                            var analogPlot = mixedGraph.Plots[key].AnalogPlot;
+                            if (analogPlot.HorizontalScale == null ||
+                                analogPlot.VerticalScale == null)
                             {
                                 continue;
                             }
@@ -431,8 +431,8 @@ namespace NationalInstruments.SoftFrontPanel.Controls
                             // Dimension 0 goes through the horizontal scale and dimension 1
                             // through the vertical scale, both taken as AxisDouble; another axis
                             // type throws.
-                            var xBuff = this.MapDataFromScale((AxisDouble)mixedPlot.HorizontalScale, key, 0);
-                            var yBuff = this.MapDataFromScale((AxisDouble)mixedPlot.VerticalScale, key, 1);
+                            var xBuff = this.MapDataFromScale((AxisDouble)analogPlot.HorizontalScale, key, 0);
+                            var yBuff = this.MapDataFromScale((AxisDouble)analogPlot.VerticalScale, key, 1);
 
                             if (dataBufferIsXYAnalog)
                             {
@@ -451,7 +451,7 @@ namespace NationalInstruments.SoftFrontPanel.Controls
                         {
                             // Digital plots map only their time buffer, through the graph's first
                             // horizontal axis; the samples travel as a trait on that buffer.
-                            var horizontalAxis = que.Axes.First(axis => axis.Orientation == Orientation.Horizontal);
+                            var horizontalAxis = mixedGraph.Axes.First(axis => axis.Orientation == Orientation.Horizontal);
                             var xBuff = this.MapDataFromScale((AxisDouble)horizontalAxis, key, 0);
 
                             xBuff.Traits.Add(new NamedValueTrait("Digital Data", this.rawDataCache[key][1].GetReadable()));
@@ -462,7 +462,7 @@ namespace NationalInstruments.SoftFrontPanel.Controls
                             digitalBuffers.Add(this.rawDataCache[key][1]);
                             var list = new BufferCollection<DigitalSample>(digitalBuffers.Cast<Buffer<DigitalSample>>());
 
-                            var mapper = que.DigitalAxis.GetDataMapper(que) as DigitalSampleMapper;
+                            var mapper = mixedGraph.DigitalAxis.GetDataMapper(mixedGraph) as DigitalSampleMapper;
                             mapper.AdjustRange(list, 0, 0);
                             this.receivedPipelineData[key] = digitalData;
                         }
@@ -481,8 +481,7 @@ namespace NationalInstruments.SoftFrontPanel.Controls
         private Buffer<double> MapDataFromScale(AxisDouble scale, int dataIndex, int dimensionIndex)
         {
             var mapper = Proxy.UnwrapTo<IRangeDataMapper<double>>(scale.GetDataMapper(scale));
-            Buffer<double> dataBuff = mapper.Map((Buffer<double>)this.rawDataCache[dataIndex][dimensionIndex]);
-            return dataBuff;
+            return mapper.Map((Buffer<double>)this.rawDataCache[dataIndex][dimensionIndex]);
         }
 
         /// <summary>
@@ -506,8 +505,8 @@ namespace NationalInstruments.SoftFrontPanel.Controls
             // sending so the next pass starts empty.
             if (this.receivedPipelineData.Count > 0)
             {
-                var que = (MixedGraph)this.Owner;
-                que.ReceiveData(this.receivedPipelineData);
+                var mixedGraph = (MixedGraph)this.Owner;
+                mixedGraph.ReceiveData(this.receivedPipelineData);
                 this.receivedPipelineData.Clear();
             }
         }
