@@ -258,8 +258,6 @@ namespace NationalInstruments.SoftFrontPanel.Controls
 
             double width = targetSize.Width;
             double height = targetSize.Height;
-            double relativeHeight = height;
-            double relativeWidth = width;
 
             int dashes = 0;
             // One dash plus one gap; with the defaults 10 and 5 the pattern repeats every 15
@@ -273,7 +271,7 @@ namespace NationalInstruments.SoftFrontPanel.Controls
             {
                 // Rounding up adds a last, possibly clipped dash so the line reaches the far edge;
                 // a 100-pixel height with stride 15 gives 7 dashes.
-                dashes = (int) Math.Ceiling(relativeHeight / stride);
+                dashes = (int) Math.Ceiling(height / stride);
                 dashSize.Width = dashThickness;
                 dashSize.Height = dashLength;
                 // Only the fixed coordinate is set here; the other coordinate changes per dash in
@@ -282,7 +280,7 @@ namespace NationalInstruments.SoftFrontPanel.Controls
             }
             else if (orientation.HasFlag(LineRendererOrientation.Horizontal))
             {
-                dashes = (int) Math.Ceiling(relativeWidth / stride);
+                dashes = (int) Math.Ceiling(width / stride);
                 dashSize.Width = dashLength;
                 dashSize.Height = dashThickness;
                 originY = CenterRelativeOffsetOnPixel(relativeY, height);
@@ -310,11 +308,11 @@ namespace NationalInstruments.SoftFrontPanel.Controls
                         // height to give a relative coordinate; with stride 15 and length 10, dash
                         // 2 centers at 35 pixels. The integer division of dashLength truncates odd
                         // lengths, so 11 gives an offset of 5.
-                        originY = ((i * stride) + (dashLength / 2)) / relativeHeight;
+                        originY = ((i * stride) + (dashLength / 2)) / height;
                     }
                     else if ( orientation.HasFlag( LineRendererOrientation.Horizontal ) )
                     {
-                        originX = ((i * stride) + (dashLength / 2)) / relativeWidth;
+                        originX = ((i * stride) + (dashLength / 2)) / width;
                     }
 
                     xArr[i] = originX;

@@ -97,9 +97,9 @@ namespace NationalInstruments.SoftFrontPanel.Controls
 				{
 					AddDataPacketOutline(startTime, endTime, angleWidth, middleVLevel, upperVLevel, lowerVLevel, i);
 
-					var currentElementLengthInPixels = endTime - startTime;
+					var currentElementLength = endTime - startTime;
 					// Text is drawn only when the packet is at least 12 px wide.
-					if (currentElementLengthInPixels >= minimumTextRenderWidth)
+					if (currentElementLength >= minimumTextRenderWidth)
 					{
 						textLocation.X = (endTime + startTime) / 2;
 						// Flooring to whole pixels keeps the text position stable; for example
@@ -140,12 +140,12 @@ namespace NationalInstruments.SoftFrontPanel.Controls
 
 			// This finds the first trait starting at or after the left edge; the trait before it
 			// starts offscreen but runs into view, so it is kept.
-			var lastOffscreenTraitBefore = traits.FirstOrDefault(trait => timing[trait.Scope.StartIndex.Value] >= leftEdge);
+			var firstOnscreenTrait = traits.FirstOrDefault(trait => timing[trait.Scope.StartIndex.Value] >= leftEdge);
 
 			var firstIndex = 0;
-			if (lastOffscreenTraitBefore != null)
+			if (firstOnscreenTrait != null)
 			{
-				firstIndex = traits.IndexOf(lastOffscreenTraitBefore) - 1; // Bus doesn't end at the same time it starts. 
+				firstIndex = traits.IndexOf(firstOnscreenTrait) - 1; // Bus doesn't end at the same time it starts. 
 				firstIndex = Math.Max(firstIndex, 0); // edge case, last access is already offscreen.
 			}
 
@@ -177,9 +177,9 @@ namespace NationalInstruments.SoftFrontPanel.Controls
 				var traitIndex = i + firstIndex;
 				var trait = traits[traitIndex];
 				var value = trait.Value.ToString();
-				var time = trait.Scope.StartIndex.Value;
+				var timeIndex = trait.Scope.StartIndex.Value;
 				busData[i] = value;
-				busTiming[i] = timing[time];
+				busTiming[i] = timing[timeIndex];
 			}
 
 			// Without an end marker the last packet extends to the last sample.
