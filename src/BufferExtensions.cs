@@ -418,7 +418,7 @@ namespace NationalInstruments.SoftFrontPanel.Controls
             var buffers = parts;
             // Traits from the parts are dropped by the t => null filter; only the selected source
             // traits are copied afterwards.
-            var valueTrait = BufferPool.Join(buffers, unit, t => null);
+            var joinedBuffer = BufferPool.Join(buffers, unit, t => null);
             var query = new TraitQueryOptions
             {
                 Scope = TraitScope.BufferScope,
@@ -437,13 +437,13 @@ namespace NationalInstruments.SoftFrontPanel.Controls
                 var namedValueTrait = trait as NamedValueTrait;
                 if (namedValueTrait == null || (!namedValueTrait.Name.OrdinalEqual("Interval") && !namedValueTrait.Name.OrdinalEqual("Stride")))
                 {
-                    valueTrait.Traits.Add(trait);
+                    joinedBuffer.Traits.Add(trait);
                 }
             }
 
             // The parts are disposed after the join; only the joined buffer is returned.
             parts.DisposeAll();
-            return valueTrait;
+            return joinedBuffer;
         }
 
         /// <summary>

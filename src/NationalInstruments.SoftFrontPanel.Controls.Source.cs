@@ -122,18 +122,18 @@ namespace NationalInstruments.SoftFrontPanel.Controls {
             // Offset, in fractions of the intensity range, that keeps the center fixed once the
             // data is scaled by voltageScalar. Example: min 0, range 4, so center 2; with scalar
             // 0.5 this gives (4 - 2) / 4 = 0.5.
-            double verticalMultiplier = ((center / voltageScalar) - center) / intensityVisibleRange;
+            double verticalOffset = ((center / voltageScalar) - center) / intensityVisibleRange;
             // Adds the difference between where the intensity window starts and where the plot's
             // visible window starts, each as a fraction of its own range.
-            verticalMultiplier += (minVisibleVoltage / intensityVisibleRange) - (minPlotVisibleVoltage / plotVisibleVoltageRange);
+            verticalOffset += (minVisibleVoltage / intensityVisibleRange) - (minPlotVisibleVoltage / plotVisibleVoltageRange);
             // Time midpoint of the visible intensity window; the horizontal offset is worked out
             // about it the same way the vertical offset is worked out about the voltage center.
-            double timeIntensityRange = intensityStartTimeTb + (intensityTimeRange / 2.0);
-            double horizontalOffset = ((timeIntensityRange / timeScalar) - timeIntensityRange) / intensityTimeRange;
+            double intensityTimeCenter = intensityStartTimeTb + (intensityTimeRange / 2.0);
+            double horizontalOffset = ((intensityTimeCenter / timeScalar) - intensityTimeCenter) / intensityTimeRange;
             // Aligns the intensity window's start with the axis minimum, each as a fraction of its
             // own span.
             horizontalOffset += (intensityStartTimeTb / intensityTimeRange) - (timeRange.Minimum / rawPlotTimeRange);
-            // Column and row buffers are index sequences 0..width and 0..height with step 1, and
+            // Column and row buffers hold the two ends of the grid, 0 and width or 0 and height, and
             // each is tagged as an index buffer. The real grid data travels on the third buffer as
             // named traits.
             NationalInstruments.DataInfrastructure.Buffer<double> columnBuffer = NationalInstruments.DataInfrastructure.SequenceBufferPool.CreateIntervalBuffer(2, NationalInstruments.DataInfrastructure.Unit.None, 0, width, 1);
@@ -147,10 +147,10 @@ namespace NationalInstruments.SoftFrontPanel.Controls {
             plotDataBuffer.Traits.Add(new NationalInstruments.DataInfrastructure.NamedValueTrait(IntensityRealDataTraitName, waveform.Intensity.CurrentValue));
             plotDataBuffer.Traits.Add(new NationalInstruments.DataInfrastructure.NamedValueTrait(IntensityWidthTraitName, waveform.Intensity.Width));
             plotDataBuffer.Traits.Add(new NationalInstruments.DataInfrastructure.NamedValueTrait(IntensityHeightTraitName, waveform.Intensity.Height));
-            // The vertical offset trait carries verticalMultiplier and the vertical multiplier
+            // The vertical offset trait carries verticalOffset and the vertical multiplier
             // trait carries voltageScalar. Consumers read these traits by name, so keep this
             // pairing unless the reader changes with it.
-            plotDataBuffer.Traits.Add(new NationalInstruments.DataInfrastructure.NamedValueTrait(IntensityVerticalOffsetTraitName, verticalMultiplier));
+            plotDataBuffer.Traits.Add(new NationalInstruments.DataInfrastructure.NamedValueTrait(IntensityVerticalOffsetTraitName, verticalOffset));
             plotDataBuffer.Traits.Add(new NationalInstruments.DataInfrastructure.NamedValueTrait(IntensityVerticalMultiplierTraitName, voltageScalar));
             plotDataBuffer.Traits.Add(new NationalInstruments.DataInfrastructure.NamedValueTrait(IntensityHorizontalOffsetTraitName, horizontalOffset));
             plotDataBuffer.Traits.Add(new NationalInstruments.DataInfrastructure.NamedValueTrait(IntensityHorizontalMultiplierTraitName, horizontalMultiplier));
@@ -665,18 +665,18 @@ namespace NationalInstruments.SoftFrontPanel.Controls {
                         && IsCharacterAlphanumeric(lastCharacter)))) {
                 return false;
             }
-            // seenNumeric is set by any non-digit character, so the name passes only if at least
+            // seenNonNumeric is set by any non-digit character, so the name passes only if at least
             // one character is not a digit. A name made only of digits, such as "123", fails.
-            bool seenNumeric = false;
+            bool seenNonNumeric = false;
             foreach (char character in name) {
                 if (!IsCharacterNumeric(character)) {
-                    seenNumeric = true;
+                    seenNonNumeric = true;
                 }
                 if (!(IsCharacterAlphanumeric(character) || (character == '-'))) {
                     return false;
                 }
             }
-            return seenNumeric;
+            return seenNonNumeric;
         }
         
         /// <summary>
