@@ -21,7 +21,7 @@ namespace NationalInstruments.SoftFrontPanel.Controls
         /// <returns>A class encapsulating this.</returns>
         public static IpAddressValidationRuleBase CreateDnsValidationRule()
         {
-            return new DnsServerOrSubnetValidationRule();
+            return new DnsServerOrGatewayValidationRule();
         }
 
         /// <summary>
@@ -32,7 +32,7 @@ namespace NationalInstruments.SoftFrontPanel.Controls
         {
             // Gateway addresses use the same rule class as DNS servers, since both call the
             // DNS-server-or-gateway check.
-            return new DnsServerOrSubnetValidationRule();
+            return new DnsServerOrGatewayValidationRule();
         }
 
         /// <summary>
@@ -65,15 +65,14 @@ namespace NationalInstruments.SoftFrontPanel.Controls
         {
             // The value is cast to string, so binding any other type throws; a failed check
             // returns an invalid result with no error message.
-            bool bRet = Validate((string) value);
-            return new ValidationResult(bRet, null);
+            bool isValid = Validate((string) value);
+            return new ValidationResult(isValid, null);
         }
 
         /// <summary>
-        /// Despite its name, this rule applies the DNS-server-or-gateway check, not the subnet mask
-        /// check.
+        /// Applies the DNS-server-or-gateway check, not the subnet mask check.
         /// </summary>
-        private class DnsServerOrSubnetValidationRule : IpAddressValidationRuleBase
+        private class DnsServerOrGatewayValidationRule : IpAddressValidationRuleBase
         {
             protected override bool Validate(string value)
             {
