@@ -433,7 +433,7 @@ namespace NationalInstruments.SoftFrontPanel.Controls
                 // ticks is used.
                 if (!this.is100PercentDpi.HasValue)
                 {
-                    this.is100PercentDpi = (int)(Display.GetXDpiFactor() * 96) == 96;
+                    this.is100PercentDpi = (int)(Display.GetXDpiFactor() * Display.Windows100PercentDPI) == Display.Windows100PercentDPI;
                 }
 
                 return this.is100PercentDpi.Value;
@@ -798,8 +798,8 @@ namespace NationalInstruments.SoftFrontPanel.Controls
 
             // The label overlap is limited to half the bar height, at most 8, which is half of the
             // 16-pixel thumb height.
-            var percentHeight = Math.Min(this.activeVoltageSection.Height / 2, 8);
-            var margin = new Thickness(0, -percentHeight, AmplitudeOffsetControl.TextMargin, -percentHeight);
+            var labelOverlap = Math.Min(this.activeVoltageSection.Height / 2, 8);
+            var margin = new Thickness(0, -labelOverlap, AmplitudeOffsetControl.TextMargin, -labelOverlap);
             this.topThumbLabel.Margin = margin;
             this.bottomThumbLabel.Margin = margin;
         }

@@ -10,7 +10,7 @@ namespace NationalInstruments.SoftFrontPanel.Controls
     public class CustomMenuItem : MenuItem
     {
         /// <summary>
-        /// Turns off ICheck behavior
+        /// Turns off IsChecked behavior
         /// </summary>
         [SuppressMessage(
             "Microsoft.Usage",

@@ -398,8 +398,8 @@ namespace NationalInstruments.SoftFrontPanel.Controls
         {
             // The popup's content needs a live HwndSource, so this must run after IsOpen is set
             // true.
-            var x = GetWindowHandle(settingsPopup);
-            SetFocus(x);
+            var popupHandle = GetWindowHandle(settingsPopup);
+            SetFocus(popupHandle);
         }
 
         private CustomPopupPlacement[] PlacePopup(Size popupSize, Size targetSize, Point offset)
